@@ -481,7 +481,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 case FunctionOperatorType.GetMonth:
                     if(argumentsCount == 1)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.getMonth()", arguments)
+                            string.Format("!!{0} && {0}.getMonth() + 1", arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;

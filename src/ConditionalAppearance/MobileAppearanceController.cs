@@ -5,21 +5,15 @@ using DevExpress.ExpressApp.ConditionalAppearance;
 using DevExpress.ExpressApp.Editors;
 using DevExpress.ExpressApp.Mobile.Editors;
 using DevExpress.ExpressApp.Mobile.MobileModel;
-using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.Utils;
-using DevExpress.ExpressApp.Layout;
-using DevExpress.ExpressApp.Model.NodeGenerators;
 using DevExpress.ExpressApp.DC;
-using DevExpress.ExpressApp.SystemModule;
 using DevExpress.ExpressApp.Updating;
 using DevExpress.ExpressApp.Mobile;
 using DevExpress.ExpressApp.Mobile.SystemModule;
 using DevExpress.ExpressApp.Mobile.Templates;
-using DevExpress.ExpressApp.Mobile.Templates.ActionContainers;
 using System;
 using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.Actions;
-using DevExpress.ExpressApp.Core;
 
 namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
     public class MobileAppearanceController : AppearanceController {

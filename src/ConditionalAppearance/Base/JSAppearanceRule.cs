@@ -61,7 +61,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             }
             if(Appearance.Visibility != null) {
                 JSAppearanceItemVisibility appearanceItemVisibility = new JSAppearanceItemVisibility(propertyName, bindJSCriteriaModelPropertyDelegate);
-                appearanceItemVisibility.AddRuleCriteria(jsCriteria, Appearance.Visibility.Value != ViewItemVisibility.Show);
+                appearanceItemVisibility.AddRuleCriteria(jsCriteria, Appearance.Visibility.Value == ViewItemVisibility.Show);
                 items.Add(appearanceItemVisibility);
             }
             if(Appearance.FontColor != null) {

@@ -103,7 +103,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
         }
 
         protected override void SetStyleProperty(IDictionary<string, string> styleProperties, string modelName) {
-            styleProperties["fontStyle"] = modelName + "." + FullPropertyName;
+            styleProperties["textDecoration"] = modelName + "." + FullPropertyName;
         }
     }
 }
