@@ -63,16 +63,10 @@ namespace DevExpress.ExpressApp.Mobile.SystemModule {
 namespace DevExpress.Utils {
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ToolboxTabNameAttribute : Attribute {
-        public ToolboxTabNameAttribute(string tabName) {
-            TabName = tabName;
-        }
-        public string TabName { get; private set; }
+        public ToolboxTabNameAttribute(string tabName) { }
     }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DXToolboxItemAttribute : Attribute {
-        public DXToolboxItemAttribute(bool visible) {
-            Visible = visible;
-        }
-        public bool Visible { get; private set; }
+        public DXToolboxItemAttribute(bool visible) { }
     }
 }

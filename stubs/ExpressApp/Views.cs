@@ -21,7 +21,7 @@ namespace DevExpress.ExpressApp {
         }
         public string Id { get; private set; }
         public ITypeInfo ObjectTypeInfo { get; private set; }
-        public object CurrentObject { get; set; }
+        public object CurrentObject { get; protected set; }
         public ViewEditMode GetViewEditMode() {
             return viewEditMode;
         }

@@ -124,30 +124,8 @@ namespace DevExpress.Data.Filtering {
         public FunctionOperatorType OperatorType { get; private set; }
         public List<CriteriaOperator> Operands { get; private set; }
     }
-    public class AggregateOperand : CriteriaOperator {
-        public AggregateOperand(OperandProperty collectionProperty, CriteriaOperator condition, string aggregateType, CriteriaOperator aggregatedExpression) {
-            CollectionProperty = collectionProperty;
-            Condition = condition;
-            AggregateType = aggregateType;
-            AggregatedExpression = aggregatedExpression;
-        }
-        public OperandProperty CollectionProperty { get; private set; }
-        public CriteriaOperator Condition { get; private set; }
-        public string AggregateType { get; private set; }
-        public CriteriaOperator AggregatedExpression { get; private set; }
-    }
-    public class JoinOperand : CriteriaOperator {
-        public JoinOperand(string joinTypeName, CriteriaOperator condition, string aggregateType, CriteriaOperator aggregatedExpression) {
-            JoinTypeName = joinTypeName;
-            Condition = condition;
-            AggregateType = aggregateType;
-            AggregatedExpression = aggregatedExpression;
-        }
-        public string JoinTypeName { get; private set; }
-        public CriteriaOperator Condition { get; private set; }
-        public string AggregateType { get; private set; }
-        public CriteriaOperator AggregatedExpression { get; private set; }
-    }
+    public class AggregateOperand : CriteriaOperator { }
+    public class JoinOperand : CriteriaOperator { }
     public static class LikeCustomFunction {
         public static bool IsBinaryCompatibleLikeFunction(FunctionOperator function) {
             OperandValue name = function.Operands.Count == 3 ? function.Operands[0] as OperandValue : null;

@@ -185,31 +185,26 @@ namespace DevExpress.Data.Filtering {
             }
             string name = text.Substring(position + 1, end - position - 1).Trim();
             position = end + 1;
-            CriteriaOperator condition = null;
             bool hasCondition = TrySymbol("[");
             if (hasCondition) {
-                condition = ParseOr();
+                ParseOr();
                 Expect("]");
             }
-            string aggregateType = null;
-            CriteriaOperator aggregatedExpression = null;
-            if (TrySymbol(".")) {
-                aggregateType = ReadName();
+            bool hasAggregate = TrySymbol(".");
+            if (hasAggregate) {
+                string aggregateType = ReadName();
                 if (!Array.Exists(aggregates, aggregate => IsWord(aggregateType, aggregate))) {
                     throw Error();
                 }
                 if (TrySymbol("(") && !TrySymbol(")")) {
-                    aggregatedExpression = ParseOr();
+                    ParseOr();
                     Expect(")");
                 }
             }
             if (name.StartsWith("<") && name.EndsWith(">")) {
-                return new JoinOperand(name.Substring(1, name.Length - 2), condition, aggregateType ?? "Exists", aggregatedExpression);
+                return new JoinOperand();
             }
-            if (!hasCondition && aggregateType == null) {
-                return new OperandProperty(name);
-            }
-            return new AggregateOperand(new OperandProperty(name), condition, aggregateType ?? "Exists", aggregatedExpression);
+            return hasCondition || hasAggregate ? new AggregateOperand() : new OperandProperty(name);
         }
         private List<CriteriaOperator> ParseList() {
             Expect("(");
