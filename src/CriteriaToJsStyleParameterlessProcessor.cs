@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DevExpress.ExpressApp.DC;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Filtering.Helpers;
@@ -14,11 +15,12 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             Object result = "";
             if(operand is OperandProperty) {
                 result = "{object}."+((OperandProperty)operand).PropertyName;
+                usedProperties.Add(((OperandProperty)operand).PropertyName);
             }
             else {
                 result = base.Process(operand).Result;
             }
-            string resultString = "{0} == null" + (isNullOrEmpty ? " || {0} === ''" : "");
+            string resultString = isNullOrEmpty ? "({0} == null || {0} === '')" : "{0} == null";
             return new CriteriaToStringVisitResult(string.Format(resultString, result));
         }
         public IEnumerable<string> UsedProperties {
@@ -59,7 +61,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 ConstantValue content = operand.RightOperand as ConstantValue;
                 if(!object.ReferenceEquals(content, null)) {
                     string value = ((OperandValue)content).Value as string;
-                    string regex = value.Replace("%", ".*").Replace("_", ".");
+                    string regex = Regex.Escape(value).Replace("%", ".*").Replace("_", ".").Replace("\\", "\\\\").Replace("'", "\\'");
                     CriteriaToStringVisitResult left = Process(operand.LeftOperand);
                     string result = string.Format("RegExp('^{0}$', 'gi').test({1})", regex, left.Result);
                     return new CriteriaToStringVisitResult(result);
@@ -68,7 +70,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             if(operand.LeftOperand is OperandProperty && DeclaringType != null) {
                 IMemberInfo info = DeclaringType.FindMember(((OperandProperty)(operand.LeftOperand)).PropertyName);
                 if(info != null) {
-                    if(info.MemberType.IsEnum) {
+                    if(info.MemberType.IsEnum && operand.RightOperand is OperandValue) {
                         EnumDescriptor enumDescriptor = new EnumDescriptor(info.MemberType);
                         object valueToConvert = ((OperandValue)(operand.RightOperand)).Value;
                         if(!info.MemberType.IsAssignableFrom(valueToConvert.GetType())) {
@@ -207,7 +209,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 case FunctionOperatorType.Replace:
                     if(argumentsCount == 3)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.replace(new RegExp({1}, 'g'), {2})",arguments)
+                            string.Format("!!{0} && {0}.split({1}).join({2})",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
@@ -228,7 +230,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 case FunctionOperatorType.CharIndex:
                     if(argumentsCount == 4){
                         return new CriteriaToStringVisitResult(
-                            string.Format("(!!{1} && {1}.indexOf({0}) >= 0 ? {1}.substring({2}, {2} + {3}).indexOf({0}) + {2} : -1)",arguments)
+                            string.Format("(!!{1} && {1}.substring({2}, {2} + {3}).indexOf({0}) >= 0 ? {1}.substring({2}, {2} + {3}).indexOf({0}) + {2} : -1)",arguments)
                         );
                     }
                     else if(argumentsCount > 1 && argumentsCount < 4){
@@ -254,24 +256,24 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.PadLeft:
                     if(argumentsCount >= 2) {
-                        string padChar = " ";
+                        string padChar = "' '";
                         if(argumentsCount == 3) {
                             padChar = arguments[2];
                         }
                         return new CriteriaToStringVisitResult(
-                            String.Format("Array({1} - {0}.length + 1).join({2}) + {0}", arguments[0], arguments[1], padChar)
+                            String.Format("Array(Math.max({1} - {0}.length, 0) + 1).join({2}) + {0}", arguments[0], arguments[1], padChar)
                         );
                     }
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.PadRight:
                     if(argumentsCount >= 2) {
-                        string padChar = " ";
+                        string padChar = "' '";
                         if(argumentsCount == 3) {
                             padChar = arguments[2];
                         }
                         return new CriteriaToStringVisitResult(
-                            String.Format("{0} + Array({1} - {0}.length + 1).join({2})", arguments[0], arguments[1], padChar)
+                            String.Format("{0} + Array(Math.max({1} - {0}.length, 0) + 1).join({2})", arguments[0], arguments[1], padChar)
                         );
                     }
                     isValid = false;
@@ -383,56 +385,56 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 case FunctionOperatorType.DateDiffTick:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getTime() - {1}.getTime()",arguments)
+                            string.Format("!!{0} && !!{1} && ({1}.getTime() - {0}.getTime()) * 10000",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffSecond:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getSeconds() - {1}.getSeconds()",arguments)
+                            string.Format("!!{0} && !!{1} && Math.floor({1}.getTime() / 1000) - Math.floor({0}.getTime() / 1000)",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffMilliSecond:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getMilliseconds() - {1}.getMilliseconds()",arguments)
+                            string.Format("!!{0} && !!{1} && {1}.getTime() - {0}.getTime()",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffMinute:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getMinutes() - {1}.getMinutes()",arguments)
+                            string.Format("!!{0} && !!{1} && Math.round((new Date({1}).setSeconds(0, 0) - new Date({0}).setSeconds(0, 0)) / 60000)",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffHour:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getHours() - {1}.getHours()",arguments)
+                            string.Format("!!{0} && !!{1} && Math.round((new Date({1}).setMinutes(0, 0, 0) - new Date({0}).setMinutes(0, 0, 0)) / 3600000)",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffDay:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getDate() - {1}.getDate()",arguments)
+                            string.Format("!!{0} && !!{1} && Math.round((new Date({1}).setHours(0, 0, 0, 0) - new Date({0}).setHours(0, 0, 0, 0)) / 86400000)",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffMonth:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getMonth() - {1}.getMonth()",arguments)
+                            string.Format("!!{0} && !!{1} && ({1}.getFullYear() - {0}.getFullYear()) * 12 + {1}.getMonth() - {0}.getMonth()",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.DateDiffYear:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && !!{1} && {0}.getFullYear() - {1}.getFullYear()",arguments)
+                            string.Format("!!{0} && !!{1} && {1}.getFullYear() - {0}.getFullYear()",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
@@ -511,7 +513,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 case FunctionOperatorType.GetTimeOfDay:
                     if(argumentsCount == 1)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && (({0}.getTime() * 10000) + 621355968000000000)",arguments)
+                            string.Format("!!{0} && ((({0}.getHours() * 60 + {0}.getMinutes()) * 60000 + {0}.getSeconds() * 1000 + {0}.getMilliseconds()) * 10000)",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
@@ -526,63 +528,63 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 case FunctionOperatorType.AddTimeSpan:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setTime({0}.getTime() + {1})",arguments)
+                            string.Format("!!{0} && new Date({0}.getTime() + {1})",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddTicks:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setTime({0}.getTime() + {1})",arguments)
+                            string.Format("!!{0} && new Date({0}.getTime() + {1} / 10000)",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddMilliSeconds:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setMilliseconds({0}.getMilliseconds() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setMilliseconds({0}.getMilliseconds() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddSeconds:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setSeconds({0}.getSeconds() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setSeconds({0}.getSeconds() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddMinutes:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setMinutes({0}.getMinutes() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setMinutes({0}.getMinutes() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddHours:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setHours({0}.getHours() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setHours({0}.getHours() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddDays:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setDate({0}.getDate() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setDate({0}.getDate() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddMonths:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setMonth({0}.getMonth() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setMonth({0}.getMonth() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;
                 case FunctionOperatorType.AddYears:
                     if(argumentsCount == 2)
                         return new CriteriaToStringVisitResult(
-                            string.Format("!!{0} && {0}.setFullYear({0}.getFullYear() + {1})",arguments)
+                            string.Format("!!{0} && new Date(new Date({0}).setFullYear({0}.getFullYear() + {1}))",arguments)
                         );
                     isValid = false;
                     return CriteriaToStringVisitResult.Null;

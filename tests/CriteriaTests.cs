@@ -42,19 +42,41 @@ namespace ConditionalAppearance.Mobile.Tests {
         public void TranslatesLikeNullChecksAndStringFunctions() {
             Assert.Equal("RegExp('^A.*$', 'gi').test({object}.Name)", ToJs("[Name] Like 'A%'"));
             Assert.Equal("RegExp('^A.$', 'gi').test({object}.Name)", ToJs("Like([Name], 'A_')"));
-            Assert.Equal("{object}.Name == null || {object}.Name === ''", ToJs("IsNullOrEmpty([Name])"));
+            Assert.Equal("({object}.Name == null || {object}.Name === '')", ToJs("IsNullOrEmpty([Name])"));
+            Assert.Equal("RegExp('^O\\'Neil\\\\..*$', 'gi').test({object}.Name)", ToJs("[Name] Like 'O''Neil.%'"));
             Assert.Equal("{object}.Manager == null", ToJs("[Manager] Is Null"));
             Assert.Equal("!({object}.Manager == null)", ToJs("[Manager] Is Not Null"));
             Assert.Equal("((function() { if(({object}.Age > 60)) { return 'old'; } else { return 'young'; }  })() == 'old')", ToJs("Iif([Age] > 60, 'old', 'young') = 'old'"));
             Assert.Equal("(!!{object}.Name && {object}.Name.length > 3)", ToJs("Len([Name]) > 3"));
             Assert.Equal("(!!{object}.Name && {object}.Name.toUpperCase() == 'BOB')", ToJs("Upper([Name]) = 'BOB'"));
             Assert.Equal("({object}.Name == 'O\\'Neil')", ToJs("[Name] = 'O''Neil'"));
+            Assert.Equal("(Array(Math.max(5 - {object}.Name.length, 0) + 1).join(' ') + {object}.Name == '  Bob')", ToJs("PadLeft([Name], 5) = '  Bob'"));
+            Assert.Equal("(!!{object}.Name && {object}.Name.split('.').join('') == 'AB')", ToJs("Replace([Name], '.', '') = 'AB'"));
+            Assert.Equal("((!!{object}.Name && {object}.Name.substring(2, 2 + 3).indexOf('a') >= 0 ? {object}.Name.substring(2, 2 + 3).indexOf('a') + 2 : -1) == -1)", ToJs("CharIndex('a', [Name], 2, 3) = -1"));
+        }
+
+        [Fact]
+        public void RecordsThePropertiesOfNullChecks() {
+            IEnumerable<string> usedProperties;
+            Assert.Equal("(({object}.Name == null || {object}.Name === '') && ({object}.Age > 3))", ToJs("IsNullOrEmpty([Name]) And [Age] > 3"));
+            ToJs("[Manager] Is Null", out usedProperties);
+            Assert.Equal(new[] { "Manager" }, usedProperties);
+        }
+
+        [Fact]
+        public void TranslatesDateFunctions() {
+            Assert.Equal("(!!{object}.Birthday && new Date(new Date({object}.Birthday).setDate({object}.Birthday.getDate() + 1)) > {object}.Birthday)", ToJs("AddDays([Birthday], 1) > [Birthday]"));
+            Assert.Equal("(!!{object}.Birthday && new Date({object}.Birthday.getTime() + 10000 / 10000) > {object}.Birthday)", ToJs("AddTicks([Birthday], 10000) > [Birthday]"));
+            Assert.Equal("(!!{object}.Birthday && !!{object}.Manager.Birthday && Math.round((new Date({object}.Manager.Birthday).setHours(0, 0, 0, 0) - new Date({object}.Birthday).setHours(0, 0, 0, 0)) / 86400000) > 1)", ToJs("DateDiffDay([Birthday], [Manager.Birthday]) > 1"));
+            Assert.Equal("(!!{object}.Birthday && !!{object}.Manager.Birthday && ({object}.Manager.Birthday.getTime() - {object}.Birthday.getTime()) * 10000 > 1)", ToJs("DateDiffTick([Birthday], [Manager.Birthday]) > 1"));
+            Assert.Equal("(!!{object}.Birthday && ((({object}.Birthday.getHours() * 60 + {object}.Birthday.getMinutes()) * 60000 + {object}.Birthday.getSeconds() * 1000 + {object}.Birthday.getMilliseconds()) * 10000) > 1)", ToJs("GetTimeOfDay([Birthday]) > 1"));
         }
 
         [Fact]
         public void ComparesEnumsByNumber() {
             Assert.Equal("({object}.Priority == 1)", ToJs("[Priority] = 'High'"));
             Assert.Equal("({object}.Priority == 1)", ToJs("[Priority] = 1"));
+            Assert.Equal("({object}.Priority == {object}.Manager.Priority)", ToJs("[Priority] = [Manager.Priority]"));
         }
 
         [Fact]
