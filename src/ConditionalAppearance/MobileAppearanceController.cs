@@ -24,8 +24,8 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
         }
 
         private ModelProperty BindJSCriteriaModelProperty(string propertyPath, object value) {
-            var vieModelManager = ((MobileWindowTemplate)Frame.Template).ViewModelManager;
-            var modelProperty = vieModelManager.RegisterProperty(propertyPath);
+            var viewModelManager = ((MobileWindowTemplate)Frame.Template).ViewModelManager;
+            var modelProperty = viewModelManager.RegisterProperty(propertyPath);
             modelProperty.DefaultValue = value;
             return modelProperty;
         }
@@ -35,25 +35,25 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             allRules = new List<JSAppearanceRule>();
 
             foreach (IAppearanceRuleProperties appearanceRuleProperties in returnValue) {
-                var jSAppearanceRule = new JSAppearanceRule(appearanceRuleProperties, new BindJSCriteriaModelPropertyDelegate(this.BindJSCriteriaModelProperty));
-                allRules.Add(jSAppearanceRule);
+                var jsAppearanceRule = new JSAppearanceRule(appearanceRuleProperties, new BindJSCriteriaModelPropertyDelegate(this.BindJSCriteriaModelProperty));
+                allRules.Add(jsAppearanceRule);
             }
             return returnValue;
         }
 
-        private void CommandsVisability() {
-            List<JSAppearanceRule> appearanceMap = new List<JSAppearanceRule>();
+        private void CommandsVisibility() {
+            List<JSAppearanceRule> contextRules = new List<JSAppearanceRule>();
             List<string> currentContexts = GetCurrentAppearanceContexts();
-            foreach (JSAppearanceRule appearanceItem in allRules) {
-                if (appearanceItem.FitContext(currentContexts) && appearanceItem.Appearance.AppearanceItemType == "Action") {
-                    appearanceMap.Add(appearanceItem);
+            foreach (JSAppearanceRule rule in allRules) {
+                if (rule.FitContext(currentContexts) && rule.Appearance.AppearanceItemType == "Action") {
+                    contextRules.Add(rule);
                 }
             }
             var actions = Frame.Controllers.Values.Select(c => c.Actions).SelectMany(a => a);
             foreach (var action in actions) {
-                foreach (JSAppearanceRule conditionalAppearanceItem in appearanceMap) {
-                    if (conditionalAppearanceItem.FitViewItem(action.Id)) {
-                        action.AddClientHideCondition(GetActionHideCriteria(conditionalAppearanceItem.JSCriteria));
+                foreach (JSAppearanceRule rule in contextRules) {
+                    if (rule.FitViewItem(action.Id)) {
+                        action.AddClientHideCondition(GetActionHideCriteria(rule.JSCriteria));
                     }
                 }
             }
@@ -71,7 +71,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
 
         protected override void OnViewControlsCreated() {
             base.OnViewControlsCreated();
-            CommandsVisability();
+            CommandsVisibility();
             if (View is ListView) {
                 ListView listView = View as ListView;
                 var listEditor = listView.Editor as MobileListEditor;
@@ -90,20 +90,20 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
         }
 
         private void GenerateAppearanceView(string jsObjectName, string modelName, IList<ViewItem> viewItems) {
-            List<JSAppearanceRule> appearanceMap = new List<JSAppearanceRule>();
+            List<JSAppearanceRule> contextRules = new List<JSAppearanceRule>();
             List<string> currentContexts = GetCurrentAppearanceContexts();
             ViewEditMode currentViewMode = View.GetViewEditMode();
-            foreach (JSAppearanceRule appearanceItem in allRules) {
-                if (appearanceItem.FitContext(currentContexts)) {
-                    appearanceMap.Add(appearanceItem);
+            foreach (JSAppearanceRule rule in allRules) {
+                if (rule.FitContext(currentContexts)) {
+                    contextRules.Add(rule);
                 }
             }
             foreach (ViewItem viewItem in viewItems) {
                 var itemAppearanceWithSameType = new Dictionary<Type, IJSConditionalAppearanceItem>();
-                foreach (JSAppearanceRule conditionalAppearanceItem in appearanceMap) {
-                    if (conditionalAppearanceItem.FitViewItem(viewItem.Id)) {
+                foreach (JSAppearanceRule rule in contextRules) {
+                    if (rule.FitViewItem(viewItem.Id)) {
                         IJSConditionalAppearanceItem item = null;
-                        foreach (IJSConditionalAppearanceItem jsAppearanceItem in conditionalAppearanceItem.CreateAppearanceItems(viewItem.Id, jsObjectName, currentViewMode)) {
+                        foreach (IJSConditionalAppearanceItem jsAppearanceItem in rule.CreateAppearanceItems(viewItem.Id, jsObjectName, currentViewMode)) {
                             if (itemAppearanceWithSameType.TryGetValue(jsAppearanceItem.GetType(), out item)) {
                                 item.CombineValue(jsAppearanceItem); 
                             }
@@ -113,11 +113,11 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                         }
                         var dataExpandController = Frame.GetController<MobileDataExpandController>();
                         if (dataExpandController != null && dataExpandController.Active) {
-                            foreach (string usedProperty in conditionalAppearanceItem.UsedProperties) {
+                            foreach (string usedProperty in rule.UsedProperties) {
                                 dataExpandController.AddToExpand(View.ObjectTypeInfo.FindMember(usedProperty));
                             }
                         }
-                        foreach (string usedProperty in conditionalAppearanceItem.UsedProperties) {
+                        foreach (string usedProperty in rule.UsedProperties) {
                             if (View.CurrentObject != null) {
                                 var viewModelManager = ((MobileWindowTemplate)Frame.Template).ViewModelManager;
                                 viewModelManager.BindToModel("CurrentObject." + usedProperty, View.ObjectTypeInfo.FindMember(usedProperty).GetValue(View.CurrentObject));
@@ -125,14 +125,14 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                         }
                     }
                 }
-                foreach (IJSConditionalAppearanceItem groupedActions in itemAppearanceWithSameType.Values) {
+                foreach (IJSConditionalAppearanceItem groupedItem in itemAppearanceWithSameType.Values) {
                     if (viewItem.Control != null) {
-                        groupedActions.AddToComponent(viewItem.Control as Component, modelName);
+                        groupedItem.AddToComponent(viewItem.Control as Component, modelName);
                         if (View is ListView) {
-                            AddCalcField(groupedActions.CreateCalculatedField());
+                            AddCalcField(groupedItem.CreateCalculatedField());
                         }
                         if (View is DetailView) {
-                            AddModelProperty(groupedActions.CreateModelProperty());
+                            AddModelProperty(groupedItem.CreateModelProperty());
                         }
                     }
                 }

@@ -91,14 +91,13 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             return (Appearance.Context == AppearanceController.AppearanceContextAny) || contexts.Contains(Appearance.Context);
         }
         public void CreateJSCriteria() {
-            var expr = CriteriaOperator.TryParse(Appearance.Criteria);
-            if(!ReferenceEquals(expr, null)) {
-                var mi = XafTypesInfo.Instance.FindTypeInfo(Appearance.DeclaringType);
-                var rrw = new CriteriaWrapper(Appearance.DeclaringType, Appearance.Criteria); 
-                var obj = rrw.CriteriaOperator;
-                IEnumerable<String> outList;    
-                JSCriteria = CriteriaToJsStyleParameterlessProcessor.ToString(obj, out outList, mi);
-                usedProperties.AddRange(outList);
+            var criteria = CriteriaOperator.TryParse(Appearance.Criteria);
+            if(!ReferenceEquals(criteria, null)) {
+                var typeInfo = XafTypesInfo.Instance.FindTypeInfo(Appearance.DeclaringType);
+                var criteriaWrapper = new CriteriaWrapper(Appearance.DeclaringType, Appearance.Criteria);
+                IEnumerable<String> criteriaProperties;
+                JSCriteria = CriteriaToJsStyleParameterlessProcessor.ToString(criteriaWrapper.CriteriaOperator, out criteriaProperties, typeInfo);
+                usedProperties.AddRange(criteriaProperties);
             } else
                 JSCriteria = String.Empty;
         }
