@@ -35,7 +35,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             allRules = new List<JSAppearanceRule>();
 
             foreach (IAppearanceRuleProperties appearanceRuleProperties in returnValue) {
-                var jsAppearanceRule = new JSAppearanceRule(appearanceRuleProperties, new BindJSCriteriaModelPropertyDelegate(this.BindJSCriteriaModelProperty));
+                var jsAppearanceRule = new JSAppearanceRule(appearanceRuleProperties, BindJSCriteriaModelProperty);
                 allRules.Add(jsAppearanceRule);
             }
             return returnValue;

@@ -2,7 +2,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
     using System;
     using System.Collections.Generic;
     using System.Linq;
-	using System.Drawing;
+    using System.Drawing;
     using DevExpress.Data.Filtering;
     using DevExpress.Persistent.Base;
     using DevExpress.ExpressApp.Editors;

@@ -14,21 +14,21 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
     [ToolboxItemFilter("Xaf.Platform.Mobile")]
     [DXToolboxItem(true)]
     public sealed class ConditionalAppearanceMobileModule : ModuleBase {
-        protected override IEnumerable<System.Type> GetRegularTypes() {
+        protected override IEnumerable<Type> GetRegularTypes() {
             return null;
         }
-        protected override IEnumerable<System.Type> GetDeclaredExportedTypes() {
+        protected override IEnumerable<Type> GetDeclaredExportedTypes() {
             return Type.EmptyTypes;
         }
-        protected override IEnumerable<System.Type> GetDeclaredControllerTypes() {
-            return new Type[] { typeof(DevExpress.ExpressApp.ConditionalAppearance.Mobile.MobileAppearanceController) };
+        protected override IEnumerable<Type> GetDeclaredControllerTypes() {
+            return new Type[] { typeof(MobileAppearanceController) };
         }
         protected override ModuleTypeList GetRequiredModuleTypesCore() {
             return new ModuleTypeList(new Type[]{
-                typeof(DevExpress.ExpressApp.ConditionalAppearance.ConditionalAppearanceModule),
+                typeof(ConditionalAppearanceModule),
                 typeof(SystemMobileModule) });
         }
-        public override IEnumerable<ModuleUpdater>  GetModuleUpdaters(DevExpress.ExpressApp.IObjectSpace objectSpace, Version versionFromDB) {
+        public override IEnumerable<ModuleUpdater> GetModuleUpdaters(IObjectSpace objectSpace, Version versionFromDB) {
             return ModuleUpdater.EmptyModuleUpdaters;
         }
     }

@@ -91,7 +91,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 result.Add(condition);
                 i ++;
             }
-            return result; ;
+            return result;
         }
 
         protected virtual Method CreateRuleGetter() {
