@@ -60,7 +60,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             if(operand.OperatorType == BinaryOperatorType.Like) {
                 ConstantValue content = operand.RightOperand as ConstantValue;
                 if(!object.ReferenceEquals(content, null)) {
-                    string value = ((OperandValue)content).Value as string;
+                    string value = content.Value as string;
                     string regex = Regex.Escape(value).Replace("%", ".*").Replace("_", ".").Replace("\\", "\\\\").Replace("'", "\\'");
                     CriteriaToStringVisitResult left = Process(operand.LeftOperand);
                     string result = string.Format("RegExp('^{0}$', 'gi').test({1})", regex, left.Result);
@@ -68,13 +68,13 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                 }
             }
             if(operand.LeftOperand is OperandProperty && DeclaringType != null) {
-                IMemberInfo info = DeclaringType.FindMember(((OperandProperty)(operand.LeftOperand)).PropertyName);
+                IMemberInfo info = DeclaringType.FindMember(((OperandProperty)operand.LeftOperand).PropertyName);
                 if(info != null) {
                     if(info.MemberType.IsEnum && operand.RightOperand is OperandValue) {
                         EnumDescriptor enumDescriptor = new EnumDescriptor(info.MemberType);
-                        object valueToConvert = ((OperandValue)(operand.RightOperand)).Value;
+                        object valueToConvert = ((OperandValue)operand.RightOperand).Value;
                         if(!info.MemberType.IsAssignableFrom(valueToConvert.GetType())) {
-                            String caption = ((OperandValue)(operand.RightOperand)).Value as String;
+                            String caption = ((OperandValue)operand.RightOperand).Value as String;
                             if(caption != null) {
                                 String valueStr = enumDescriptor.GetCaption(caption);
                                 if(valueStr != null) {
@@ -82,8 +82,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                                 }
                             }
                         }
-                        int value = (int)valueToConvert;
-                        ((OperandValue)(operand.RightOperand)).Value = value;
+                        ((OperandValue)operand.RightOperand).Value = (int)valueToConvert;
                     }
                     else if(typeof(DateTime).IsAssignableFrom(info.MemberType)) {
                         return new CriteriaToStringVisitResult(
@@ -104,7 +103,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             return CriteriaToStringVisitResult.Null;
         }
         public override CriteriaToStringVisitResult Visit(FunctionOperator operand) {
-            string[] arguments = operand.Operands.ConvertAll(o => { return Process(o).Result; }).ToArray();
+            string[] arguments = operand.Operands.ConvertAll(o => Process(o).Result).ToArray();
             int argumentsCount = operand.Operands.Count;
             switch(operand.OperatorType) {
                 case FunctionOperatorType.Custom:
@@ -121,7 +120,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
                     }
                     if(!string.IsNullOrWhiteSpace(functionName)) {
                         ICustomFunctionOperator customFunction = CriteriaOperator.GetCustomFunction(functionName);
-                        object[] args = operand.Operands.Where(o => { return operand.Operands.IndexOf(o) != 0 && (o is OperandValue); }).Select(o => { return ((OperandValue)o).Value; }).ToArray();
+                        object[] args = operand.Operands.Where(o => operand.Operands.IndexOf(o) != 0 && o is OperandValue).Select(o => ((OperandValue)o).Value).ToArray();
                         if(customFunction != null && args.Count() == operand.Operands.Count() - 1) {
                             return new CriteriaToStringVisitResult(
                                 Process(new OperandValue(
@@ -597,7 +596,7 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             CriteriaToStringVisitResult result = null;
             if(operand is OperandParameter) {
                 if(operand.Value is DateTime) {
-                    result = new CriteriaToStringVisitResult("new Date(" + DateTimeJavaScript.ToJavaScriptTicks((DateTime)(operand.Value)) + ")");
+                    result = new CriteriaToStringVisitResult("new Date(" + DateTimeJavaScript.ToJavaScriptTicks((DateTime)operand.Value) + ")");
                 }
                 else {
                     result = new CriteriaToStringVisitResult(ValueToString(operand.Value));
@@ -605,10 +604,10 @@ namespace DevExpress.ExpressApp.ConditionalAppearance.Mobile {
             }
             else if(operand is OperandValue) {
                 if(operand.Value is DateTime) {
-                    result = new CriteriaToStringVisitResult("new Date(" + DateTimeJavaScript.ToJavaScriptTicks((DateTime)(operand.Value)) + ")");
+                    result = new CriteriaToStringVisitResult("new Date(" + DateTimeJavaScript.ToJavaScriptTicks((DateTime)operand.Value) + ")");
                 }
                 else if (operand.Value is TimeSpan) {
-                    result = new CriteriaToStringVisitResult(DateTimeJavaScript.ToJavaScriptTicks((TimeSpan)(operand.Value)).ToString());
+                    result = new CriteriaToStringVisitResult(DateTimeJavaScript.ToJavaScriptTicks((TimeSpan)operand.Value).ToString());
                 }
                 else if (operand.Value is Guid) {
                     result = new CriteriaToStringVisitResult(string.Format("'{0}'", operand.Value));
